@@ -11,6 +11,13 @@ public class MainView : Window
         InitializeComponent();
     }
 
+    // The buttons bind ViewModel once, as the markup loads.
+    public MainView(MainViewModel viewModel)
+    {
+        DataContext = viewModel;
+        InitializeComponent();
+    }
+
     private void InitializeComponent()
     {
         AvaloniaXamlLoader.Load(this);
